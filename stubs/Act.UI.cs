@@ -1,5 +1,5 @@
-// Stands in for ACT!, the contact manager: the Act.UI plug-in API as ActPlugin.cs calls it, and a host
-// that loads plug-ins and raises their events from commands typed one a line.
+// Stands in for ACT!: its Act.UI plug-in API as ActPlugin.cs calls it, and a host that loads plug-ins
+// and raises their events from typed commands.
 using System;
 using System.Collections;
 using System.Drawing;
@@ -113,9 +113,8 @@ namespace Act.UI
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
-				string[] words = (line.Trim() + " ").Split(new char[] { ' ' }, 2);
-				string name = words[1].Trim();
-				switch (words[0])
+				string name = line.Substring(line.IndexOf(' ') + 1);
+				switch (line.Split(' ')[0])
 				{
 					case "logon": app.Logon(); break;
 					case "logoff": app.Logoff(); break;
@@ -157,7 +156,7 @@ namespace Act.UI.Core
 	public class CommandBar
 	{
 		public string Name;
-		public bool IsVisible = true;
+		public bool IsVisible;
 		public CommandBarCollection ControlCollection = new CommandBarCollection();
 		public ArrayList SubItems = new ArrayList();
 

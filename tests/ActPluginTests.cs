@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
 using Act.UI;
@@ -11,29 +13,64 @@ namespace Keystroke.MergeAdmin.Tests
 	{
 		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-		//ACT! with the plug-in loaded, Install Path naming the test's own folder
-		ActApplication Start()
+		ActApplication Start(string mergeAdminScript)
 		{
 			Directory.CreateDirectory(folder);
+			if (mergeAdminScript != null)
+			{
+				File.WriteAllText(folder + "/MergeAdmin.exe", mergeAdminScript);
+				Process.Start("chmod", "+x " + folder + "/MergeAdmin.exe").WaitForExit();
+			}
 			Registry.CurrentUser.CreateSubKey(@"Software\Keystroke\MergeAdmin").SetValue("Install Path", folder);
 			ActApplication app = new ActApplication();
 			new ActPlugin().OnLoad(app);
 			return app;
 		}
 
-		static CommandBar Tools(ActApplication app)
+		static ArrayList Tools(ActApplication app)
 		{
-			return app.Explorer.CommandBarCollection["Connected Menus"].ControlCollection["act-ui://com.act/application/menu/tools"];
+			return app.Explorer.CommandBarCollection["Connected Menus"].ControlCollection["act-ui://com.act/application/menu/tools"].SubItems;
+		}
+
+		static ArrayList Toolbar(ActApplication app, string name)
+		{
+			return app.Explorer.CommandBarCollection[name].ControlCollection;
 		}
 
 		[Fact]
 		public void WithoutMergeAdminExeNoButtonIsAdded()
 		{
-			ActApplication app = Start();
+			ActApplication app = Start(null);
 			app.Logon();
 			app.Open("Contact List");
-			Assert.Empty(Tools(app).SubItems);
-			Assert.Empty(app.Explorer.CommandBarCollection["Contact List"].ControlCollection);
+			Assert.Empty(Tools(app));
+			Assert.Empty(Toolbar(app, "Contact List"));
+		}
+
+		[Fact]
+		public void LogonAddsOneToolsButtonWithIconAndLogoffRemovesIt()
+		{
+			ActApplication app = Start("#!/bin/sh\n");
+			app.Logon();
+			app.Logon();
+			Assert.NotNull(((CommandBarButton)Assert.Single(Tools(app))).Icon);
+			app.Logoff();
+			Assert.Empty(Tools(app));
+		}
+
+		[Fact]
+		public void ContactCompanyAndGroupViewsHaveTheButtonWhileOpen()
+		{
+			ActApplication app = Start("#!/bin/sh\n");
+			app.Logon();
+			foreach (string view in new string[] { "Contact List", "Company Detail", "Group List", "Opportunity List" })
+				app.Open(view);
+			Assert.Single(Toolbar(app, "Contact List"));
+			Assert.Single(Toolbar(app, "Company Detail"));
+			Assert.Single(Toolbar(app, "Group List"));
+			Assert.Empty(Toolbar(app, "Opportunity List"));
+			app.Close("Company Detail");
+			Assert.Empty(Toolbar(app, "Company Detail"));
 		}
 	}
 }
