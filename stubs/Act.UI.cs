@@ -36,8 +36,8 @@ namespace Act.UI
 
 	public class ActApplication
 	{
-		public event EventHandler AfterLogon, BeforeLogoff;
-		public event ViewEventHandler ViewLoaded, ViewUnloaded;
+		public event EventHandler AfterLogon = delegate { }, BeforeLogoff = delegate { };
+		public event ViewEventHandler ViewLoaded = delegate { }, ViewUnloaded = delegate { };
 		public Explorer Explorer = new Explorer();
 		CommandBar tools = new CommandBar("act-ui://com.act/application/menu/tools");
 
@@ -48,21 +48,13 @@ namespace Act.UI
 			Explorer.CommandBarCollection.Add(menus);
 		}
 
-		public void Logon() { if (AfterLogon != null) AfterLogon(this, EventArgs.Empty); }
+		public void Logon() { AfterLogon(this, EventArgs.Empty); }
 
-		public void Logoff() { if (BeforeLogoff != null) BeforeLogoff(this, EventArgs.Empty); }
+		public void Logoff() { BeforeLogoff(this, EventArgs.Empty); }
 
-		public void Open(string name)
-		{
-			ViewEventArgs e = ViewOn(name);
-			if (ViewLoaded != null) ViewLoaded(this, e);
-		}
+		public void Open(string name) { ViewLoaded(this, ViewOn(name)); }
 
-		public void Close(string name)
-		{
-			ViewEventArgs e = ViewOn(name);
-			if (ViewUnloaded != null) ViewUnloaded(this, e);
-		}
+		public void Close(string name) { ViewUnloaded(this, ViewOn(name)); }
 
 		public void Click(string caption)
 		{
@@ -92,7 +84,7 @@ namespace Act.UI
 
 		static string Captions(ArrayList controls)
 		{
-			string text = string.Empty;
+			string text = "";
 			foreach (CommandBarButton button in controls)
 				text += "\n\t" + button.Caption + (button.Icon == null ? "" : " (icon)");
 			return text;
@@ -105,11 +97,9 @@ namespace Act.UI
 			foreach (string path in args)
 				foreach (Type type in Assembly.LoadFrom(path).GetTypes())
 					if (typeof(IPlugin).IsAssignableFrom(type))
-					{
-						IPlugin plugin = (IPlugin)Activator.CreateInstance(type);
-						plugin.OnLoad(app);
-						plugins.Add(plugin);
-					}
+						plugins.Add(Activator.CreateInstance(type));
+			foreach (IPlugin plugin in plugins)
+				plugin.OnLoad(app);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
@@ -141,7 +131,7 @@ namespace Act.UI.Core
 	{
 		public string Caption, Command;
 		public Icon Icon;
-		public event ItemClicked Click;
+		public event ItemClicked Click = delegate { };
 
 		public CommandBarButton(string caption, string toolTip, Icon icon, string command, string shortcut)
 		{
@@ -150,7 +140,7 @@ namespace Act.UI.Core
 			Command = command;
 		}
 
-		public void PerformClick() { if (Click != null) Click(this, EventArgs.Empty); }
+		public void PerformClick() { Click(this, EventArgs.Empty); }
 	}
 
 	public class CommandBar

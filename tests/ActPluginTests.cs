@@ -13,12 +13,12 @@ namespace Keystroke.MergeAdmin.Tests
 	{
 		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-		ActApplication Start(string mergeAdminScript)
+		ActApplication Start(bool withMergeAdmin)
 		{
 			Directory.CreateDirectory(folder);
-			if (mergeAdminScript != null)
+			if (withMergeAdmin)
 			{
-				File.WriteAllText(folder + "/MergeAdmin.exe", mergeAdminScript);
+				File.WriteAllText(folder + "/MergeAdmin.exe", "#!/bin/sh\ntouch $0.started\n");
 				Process.Start("chmod", "+x " + folder + "/MergeAdmin.exe").WaitForExit();
 			}
 			Registry.CurrentUser.CreateSubKey(@"Software\Keystroke\MergeAdmin").SetValue("Install Path", folder);
@@ -40,7 +40,7 @@ namespace Keystroke.MergeAdmin.Tests
 		[Fact]
 		public void WithoutMergeAdminExeNoButtonIsAdded()
 		{
-			ActApplication app = Start(null);
+			ActApplication app = Start(false);
 			app.Logon();
 			app.Open("Contact List");
 			Assert.Empty(Tools(app));
@@ -50,7 +50,7 @@ namespace Keystroke.MergeAdmin.Tests
 		[Fact]
 		public void LogonAddsOneToolsButtonWithIconAndLogoffRemovesIt()
 		{
-			ActApplication app = Start("#!/bin/sh\n");
+			ActApplication app = Start(true);
 			app.Logon();
 			app.Logon();
 			Assert.NotNull(((CommandBarButton)Assert.Single(Tools(app))).Icon);
@@ -61,7 +61,7 @@ namespace Keystroke.MergeAdmin.Tests
 		[Fact]
 		public void ContactCompanyAndGroupViewsHaveTheButtonWhileOpen()
 		{
-			ActApplication app = Start("#!/bin/sh\n");
+			ActApplication app = Start(true);
 			app.Logon();
 			foreach (string view in new string[] { "Contact List", "Company Detail", "Group List", "Opportunity List" })
 				app.Open(view);
@@ -71,6 +71,18 @@ namespace Keystroke.MergeAdmin.Tests
 			Assert.Empty(Toolbar(app, "Opportunity List"));
 			app.Close("Company Detail");
 			Assert.Empty(Toolbar(app, "Company Detail"));
+		}
+
+		[Fact]
+		public void ClickStartsMergeAdminOfInstallPath()
+		{
+			string trace = folder + "/MergeAdmin.exe.started";
+			ActApplication app = Start(true);
+			app.Logon();
+			app.Click("MergeAdmin");
+			for (int i = 0; i < 50 && !File.Exists(trace); i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.True(File.Exists(trace));
 		}
 	}
 }
