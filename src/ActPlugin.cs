@@ -143,7 +143,7 @@ namespace Keystroke.MergeAdmin
 		//get the exe path for the executable
 		private static string GetRegistry()
 		{
-			RegistryKey oKey = Registry.LocalMachine.OpenSubKey(@"Software\Keystroke\MergeAdmin", true );
+			RegistryKey oKey = Registry.LocalMachine.OpenSubKey(@"Software\Keystroke\MergeAdmin" );
 
 			//Setup registry if need be
 			if( oKey == null )
