@@ -178,13 +178,13 @@ namespace Keystroke.MergeAdmin
 				e.View.InterfaceDisplayName().IndexOf("Group") > -1)
 			{
 				CommandBar cbNewView = e.View.GetCommandBarCollection()[0];
-				CommandBar cbCollection = ACTAPP.Explorer.CommandBarCollection[cbNewView.Name];
+				CommandBar cbExplorerBar = ACTAPP.Explorer.CommandBarCollection[cbNewView.Name];
 				if (MenuButton != null)
-				cbCollection.ControlCollection.Add(MenuButton);
+				cbExplorerBar.ControlCollection.Add(MenuButton);
 
 				//Forces the repaint of the command bar. 
-				cbCollection.IsVisible = false;
-				cbCollection.IsVisible = true;
+				cbExplorerBar.IsVisible = false;
+				cbExplorerBar.IsVisible = true;
 
 			}
 		}
@@ -196,9 +196,9 @@ namespace Keystroke.MergeAdmin
 				e.View.InterfaceDisplayName().IndexOf("Group") > -1)
 			{
 				CommandBar cbNewView = e.View.GetCommandBarCollection()[0];
-				CommandBar cbCollection = ACTAPP.Explorer.CommandBarCollection[cbNewView.Name];
+				CommandBar cbExplorerBar = ACTAPP.Explorer.CommandBarCollection[cbNewView.Name];
 				if (MenuButton != null)
-					cbCollection.ControlCollection.Remove(MenuButton);
+					cbExplorerBar.ControlCollection.Remove(MenuButton);
 			}
 		}
 	}
