@@ -21,7 +21,7 @@ namespace Keystroke.MergeAdmin
 		public ActPlugin()
 		{
 			
-			sAppPath = GetRegistry();
+			sAppPath = GetInstallPath();
 
 			if (System.IO.File.Exists( sAppPath + @"\MergeAdmin.exe" ))
 			{
@@ -141,7 +141,7 @@ namespace Keystroke.MergeAdmin
 
 
 		//get the exe path for the executable
-		private static string GetRegistry()
+		private static string GetInstallPath()
 		{
 			RegistryKey oKey = Registry.LocalMachine.OpenSubKey(@"Software\Keystroke\MergeAdmin" );
 
